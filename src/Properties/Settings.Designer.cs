@@ -1,4 +1,29 @@
+using JetBrains.Annotations;
+
 namespace FileDirect.Properties {
+    internal sealed partial class Settings : System.Configuration.ApplicationSettingsBase {
+        private static Settings defaultInstance = (Settings) Synchronized(new Settings());
+
+        public static Settings Default {
+            get { return defaultInstance; }
+        }
+
+        [System.Configuration.ApplicationScopedSetting]
+        [System.Configuration.DefaultSettingValue("FileDirect")]
+        public string DataFolderName {
+            get { return (string) this["DataFolderName"]; }
+        }
+
+        /// <summary>
+        /// Where the update check reads the newest version; empty turns the check off.
+        /// </summary>
+        [System.Configuration.ApplicationScopedSetting]
+        [System.Configuration.DefaultSettingValue("")]
+        public string UpdateUrl {
+            get { return (string) this["UpdateUrl"]; }
+        }
+    }
+
     [System.AttributeUsage(System.AttributeTargets.Method | System.AttributeTargets.Parameter)]
     public sealed class AspMvcControllerAttribute : System.Attribute {
         public AspMvcControllerAttribute() {

@@ -1,0 +1,4 @@
+namespace FileDirect.ViewModels.SupportClasses {
+    public enum ParameterType {
+    }
+}

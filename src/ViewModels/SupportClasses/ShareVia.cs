@@ -1,0 +1,8 @@
+namespace FileDirect.ViewModels.SupportClasses {
+    public enum ShareVia {
+        FACEBOOK,
+        TWITTER,
+        GOOGLE_PLUS,
+        LINKEDIN,
+    }
+}

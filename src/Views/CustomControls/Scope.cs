@@ -1,0 +1,8 @@
+namespace FileDirect.Views.CustomControls
+{
+    public enum Scope
+    {
+        DEFAULT,
+        INTEGER,
+    }
+}
