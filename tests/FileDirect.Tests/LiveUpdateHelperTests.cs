@@ -28,10 +28,13 @@ namespace FileDirect.Tests
             File.WriteAllText(newer, "99.0.0.0\n");
             var same = Path.GetTempFileName();
             File.WriteAllText(same, typeof(LiveUpdateHelper).Assembly.GetName().Version.ToString());
+            var notAVersion = Path.GetTempFileName();
+            File.WriteAllText(notAVersion, "<html>not found</html>");
 
             Assert.Equal(Constants.StatusCodes.InvalidVersion, CheckAgainst(newer));
             Assert.Equal(Constants.StatusCodes.Successful, CheckAgainst(same));
             Assert.Equal(Constants.StatusCodes.ConnectionProblems, CheckAgainst(newer + ".missing"));
+            Assert.Equal(Constants.StatusCodes.ConnectionProblems, CheckAgainst(notAVersion));
         }
     }
 }
