@@ -19,13 +19,18 @@ namespace oofdagent
         private readonly Dictionary<int, string> passwords = new Dictionary<int, string>();
         private int lastLinkId;
 
-        private string connectionServer = string.Empty;
-        private string apiServer = string.Empty;
+        private string connectionServer;
+        private string apiServer;
         private uint port;
-        private string stunTurn = string.Empty;
+        private string stunTurn;
         private int gatewayInstancePriority;
         private uint maxGatewayInstanceCount;
         private uint maxTimeBetweenGatewayProcessingInSeconds;
+
+        public VELTAREXAgentClass()
+        {
+            SetDefaultSettings();
+        }
 
         public void GetCurrentStatus(ref uint pdwStatus)
         {
