@@ -151,8 +151,8 @@ namespace VELTAREX
 
         private static void EngineCall(VELTAREXEngine theEngine)
         {
-            // The agent is created only here, before the loop starts. When a failed case sets
-            // EngineCOMServer to null, this loop does not create it again.
+            // The agent is first created here, before the loop starts. When that fails, or a failed
+            // case sets EngineCOMServer to null, the loop creates it again.
             if (null == EngineCOMServer)
             {
                 try
@@ -188,9 +188,8 @@ namespace VELTAREX
                 catch (Exception ex)
                 {
                     Utils.WriteLog(ex.Message, FILE_INFO);
-                    // With _engineRunning false the while loop is skipped, so this thread takes no
-                    // requests from the queue.
-                    _engineRunning = false; //avoid getting stuck in endless loop
+                    // _engineRunning stays true, so the loop below still takes requests and each
+                    // one either creates the agent or fails, and its caller wakes.
                     theEngine.ShowErrorMessage("StrAgentErrorMessage", ex.Message);
                 }
             }
@@ -205,6 +204,12 @@ namespace VELTAREX
 
                 try
                 {
+                    if (null == EngineCOMServer)
+                        EngineCOMServer = (oofdagent.VELTAREXAgent)
+                            Activator.CreateInstance(
+                                Type.GetTypeFromCLSID(
+                                    new Guid("E1123812-FB40-4D23-9EE9-872067432086")));
+
                     switch (item.Method)
                     {
                         case EngineMethod.GetLinkCount:
@@ -241,8 +246,7 @@ namespace VELTAREX
                                     }
                                 }
                                 // The agent reference is dropped after any exception from it, so
-                                // later requests fail in the outer catch until the thread is
-                                // restarted.
+                                // the next request creates it again.
                                 EngineCOMServer = null;
                             }
                             // This is assigned on success and on failure. On failure count is
@@ -683,18 +687,19 @@ namespace VELTAREX
                 catch (Exception ex)
                 {
                     // This catches failures outside the per-case try blocks, such as unboxing
-                    // casts or calls on a null EngineCOMServer. EngineCallResult keeps whatever it
-                    // already held: 0 for new items unless the agent set it.
+                    // casts or an agent that cannot be created. The request is then reported as
+                    // unsuccessful.
                     Utils.WriteLog(ex.Message, FILE_INFO);
                     item.Exception = ex;
+                    item.EngineCallResult = STATUS_UNSUCCESSFUL;
                     if(!item.bSilent)
                         theEngine.ShowErrorMessage("StrAgentErrorMessage", ex.Message);
                 }
                 finally
                 {
                     // Set runs even when the switch throws, for example on a bad Parameter cast or
-                    // a null EngineCOMServer. Without it the caller blocked in WaitAll would never
-                    // wake.
+                    // an agent that cannot be created. Without it the caller blocked in WaitAll would
+                    // never wake.
                     item.EngineThreadSignal.Set();
                 }
             }

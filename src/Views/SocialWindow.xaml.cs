@@ -18,25 +18,25 @@ namespace FileDirect.Views {
             if (ShareVia == FileDirect.ViewModels.SupportClasses.ShareVia.FACEBOOK) {
                 Title = "Facebook";
                 WebBrowser.Navigate(
-                    new Uri($"http://www.facebook.com/sharer.php?u={SharedLink}",
+                    new Uri($"http://www.facebook.com/sharer.php?u={Uri.EscapeDataString(SharedLink)}",
                             UriKind.Absolute));
             }
             else if (shareVia == FileDirect.ViewModels.SupportClasses.ShareVia.TWITTER) {
                 Title = "Twitter";
                 WebBrowser.Navigate(
-                    new Uri($"https://twitter.com/intent/tweet?url={SharedLink}",
+                    new Uri($"https://twitter.com/intent/tweet?url={Uri.EscapeDataString(SharedLink)}",
                             UriKind.Absolute));
             }
             else if (shareVia == FileDirect.ViewModels.SupportClasses.ShareVia.GOOGLE_PLUS) {
                 Title = "Google Plus";
                 WebBrowser.Navigate(
-                    new Uri($"https://plus.google.com/share?url={SharedLink}",
+                    new Uri($"https://plus.google.com/share?url={Uri.EscapeDataString(SharedLink)}",
                             UriKind.Absolute));
             }
             else if (shareVia == FileDirect.ViewModels.SupportClasses.ShareVia.LINKEDIN) {
                 Title = "LinkedIn";
                 WebBrowser.Navigate(
-                    new Uri($"https://www.linkedin.com/shareArticle?mini=true&url={SharedLink}",
+                    new Uri($"https://www.linkedin.com/shareArticle?mini=true&url={Uri.EscapeDataString(SharedLink)}",
                             UriKind.Absolute));
             }
         }

@@ -55,6 +55,19 @@ namespace FileDirect.Tests
         }
 
         [Fact]
+        public void SeveralPathsThatCannotBeZippedGiveNoArchive()
+        {
+            var file = Path.GetTempFileName();
+            var completed = new ManualResetEventSlim();
+            var zipper = new Zipper();
+            zipper.ZipCompleted += path => completed.Set();
+
+            zipper.ProcessData(new[] {file, file + ".deleted"});
+
+            Assert.False(completed.Wait(3000));
+        }
+
+        [Fact]
         public void OnePlainFileIsSharedAsItIs()
         {
             var file = Path.GetTempFileName();

@@ -22,6 +22,7 @@ namespace FileDirect.ViewModels.SupportClasses {
 
             if (string.IsNullOrEmpty(keyPath)) return localMachine;
             var t = localMachine.OpenSubKey(keyPath);
+            localMachine.Dispose();
             return t;
         }
 
@@ -29,8 +30,8 @@ namespace FileDirect.ViewModels.SupportClasses {
         /// Returns null when the key or the value is missing.
         /// </summary>
         public static object GetRegistryValue(string keyPath, string keyName) {
-            var key = GetRegistryKey(keyPath);
-            return key?.GetValue(keyName);
+            using (var key = GetRegistryKey(keyPath))
+                return key?.GetValue(keyName);
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace FileDirect.ViewModels.SupportClasses
                 var file_attributes = File.GetAttributes(file);              
                 if (file_attributes.HasFlag(FileAttributes.Directory))
                 {
-                    var fileName = Path.GetFileNameWithoutExtension(file) ?? "1";
+                    var fileName = Path.GetFileName(file) ?? "1";
                     var newFileNameWithoutExt = Path.Combine(dataDir, fileName);
 
                     var outputZipFile = newFileNameWithoutExt + ".zip";
@@ -119,16 +119,17 @@ namespace FileDirect.ViewModels.SupportClasses
                 catch (Exception e)
                 {
                     MessageBox.Show(e.Message);
+                    throw;
                 }
             };
             
             // when the background worker is done 
             worker.RunWorkerCompleted += (sender, args) =>
             {
-                if (ZipCompleted != null)
+                if (ZipCompleted != null && args.Error == null)
                 {
-                    // Raised whenever the worker finishes, including after the catch above has
-                    // handled an exception, so subscribers get the planned path either way.
+                    // Raised only when the archive was saved; after a failure the catch above has
+                    // shown the error and passed it on to args.Error.
                     ZipCompleted.Invoke(outputZipFile);
 
                     Utils.WriteLog("Zip completed", FILE_INFO + " ZipDirectory()");
@@ -195,14 +196,15 @@ namespace FileDirect.ViewModels.SupportClasses
                 }
                 catch (Exception e)
                 {
-                    Console.Error.WriteLine("exception: " + e);
+                    Utils.WriteLog("exception: " + e, FILE_INFO + " ZipFiles()");
+                    throw;
                 }
             };
             
             // when the background worker is done 
             worker.RunWorkerCompleted += (sender, args) =>
             {
-                if (ZipCompleted != null)
+                if (ZipCompleted != null && args.Error == null)
                 {
                     ZipCompleted.Invoke(outputZipFile);
                     
