@@ -61,20 +61,20 @@ namespace FileDirect.ViewModels.SupportClasses
             }
 
             // multiple files and/or folders go into one package
-            var newFileNameWithoutExt_ = Path.Combine(dataDir, "multiFiles");
+            var multiFilesNameWithoutExt = Path.Combine(dataDir, "multiFiles");
 
-            var outputZipFile_ = newFileNameWithoutExt_ + ".zip";
+            var multiFilesZipFile = multiFilesNameWithoutExt + ".zip";
             
             int j = 1;
             // Same numbering as for a single folder: "multiFiles.zip", then "multiFiles (1).zip",
             // and so on.
-            while (File.Exists(outputZipFile_))
+            while (File.Exists(multiFilesZipFile))
             {
-                outputZipFile_ = newFileNameWithoutExt_ + " (" + j + ").zip";
+                multiFilesZipFile = multiFilesNameWithoutExt + " (" + j + ").zip";
                 ++j;
             }
 
-            ZipFiles(files, outputZipFile_);
+            ZipFiles(files, multiFilesZipFile);
         }
 
         private void ZipDirectory(string inputDir, string outputZipFile)
