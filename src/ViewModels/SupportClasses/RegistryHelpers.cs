@@ -21,9 +21,9 @@ namespace FileDirect.ViewModels.SupportClasses {
                                                            : RegistryView.Registry32);
 
             if (string.IsNullOrEmpty(keyPath)) return localMachine;
-            var t = localMachine.OpenSubKey(keyPath);
+            var subKey = localMachine.OpenSubKey(keyPath);
             localMachine.Dispose();
-            return t;
+            return subKey;
         }
 
         /// <summary>
@@ -39,9 +39,9 @@ namespace FileDirect.ViewModels.SupportClasses {
         /// backslash makes LastIndexOf return -1, and Substring then throws.
         /// </summary>
         public static string GetParent(string keyPath) {
-            var strings = keyPath.LastIndexOf("\\", System.StringComparison.Ordinal);
+            var lastBackslash = keyPath.LastIndexOf("\\", System.StringComparison.Ordinal);
 
-            return keyPath.Substring(0, strings);
+            return keyPath.Substring(0, lastBackslash);
         }
     }
 }
